@@ -37,7 +37,7 @@ public class GatewayTests : IDisposable
 
     string Direccion { get { return "net.tcp://127.0.0.1:" + puerto + "/KGnRloga"; } }
 
-    public static int PuertoLibre()
+    static int PuertoLibre()
     {
         TcpListener l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
