@@ -66,8 +66,9 @@ namespace KGnRlogaBD
             // ServerLookup Facade
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel reference without closing the previous one; Dispose only ever
-            // reaches the channel created last.
+            // The previous channel is aborted so its connection is released; unlike Close, Abort
+            // does not throw on a channel whose server is gone.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnRlogaWCF>(valueA, valueB).Channel;
         }
         void OnChannelFaulted(object sender, EventArgs e)
@@ -78,9 +79,9 @@ namespace KGnRlogaBD
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {            
-            // Pattern shared by the retrying methods: a service fault is passed through as a
-            // COMException, while transport loss or a timeout causes one relogin and one repeat of
-            // the call. Any failure in the repeat leaves the method uncaught.
+            // A service fault is passed through as a COMException. Transport loss or a timeout
+            // causes one relogin, but the update is not sent again: the first send may already
+            // have been applied on the server, so the caller gets a COMException.
             try
             {
                 object vOL;
@@ -95,19 +96,13 @@ namespace KGnRlogaBD
             }
             catch (CommunicationException ex)
             {
-                // The update is sent a second time after relogin, so if the first send reached the
-                // server before the channel failed, the changes can be applied twice.
                 InicializaServer();
-                object vOL;
-                vOL = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (vOL == null) { return DBNull.Value; } else { return vOL; }
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object vOL;
-                vOL = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (vOL == null) { return DBNull.Value; } else { return vOL; }
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -564,23 +559,15 @@ namespace KGnRlogaBD
             }
             catch (CommunicationException ex)
             {
+                // The statement is not run again after relogin, since the first run may already
+                // have changed data on the server.
                 InicializaServer();
-                // pDataIN is cast again inside the handler because arrData from the try block is
-                // out of scope here; the statement is run a second time after relogin.
-                object[] arrData = (object[])pDataIN;
-                object[] datosOUT;
-                int dataResult = com.EjecutarSQL(arrData, out datosOUT, out pStError);
-                pDataOUT = datosOUT;
-                return dataResult;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] arrData = (object[])pDataIN;
-                object[] datosOUT;
-                int dataResult = com.EjecutarSQL(arrData, out datosOUT, out pStError);
-                pDataOUT = datosOUT;
-                return dataResult;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

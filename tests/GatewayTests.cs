@@ -6,7 +6,11 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using KGnRlogaBD;
+using KGnRlogaBD.ServiceReference;
 using KGnRlogaServer;
 using Xunit;
 
@@ -19,10 +23,13 @@ public class GatewayTests : IDisposable
     readonly int puerto = PuertoLibre();
     ServiceHost host;
     readonly KGnRloga gateway = new KGnRloga();
+    readonly PierdeRespuesta respuesta = new PierdeRespuesta();
 
     public GatewayTests()
     {
-        host = Servidor.Abrir(Direccion);
+        host = new ServiceHost(typeof(ServicioKGnRloga));
+        host.AddServiceEndpoint(typeof(IKGnRlogaWCF), new NetTcpBinding(SecurityMode.None), Direccion).EndpointBehaviors.Add(respuesta);
+        host.Open();
         gateway.Set_Appserver("127.0.0.1:" + puerto, "KGnRloga");
         object salida;
         string error;
@@ -117,6 +124,11 @@ public class GatewayTests : IDisposable
         Assert.IsType<string>(gateway.AS_ApplyUpdates("pedido", xml.ToString(), -1, out errores, ref dueno));
         Assert.Equal(1, errores);
 
+        Sql("CREATE TABLE linea(id, valor)");
+        respuesta.Armada = true;
+        Assert.Throws<COMException>(() => gateway.AS_ApplyUpdates("linea", xml.ToString(), -1, out errores, ref dueno));
+        Assert.Equal(new object[] { true, 1L }, Sql("SELECT COUNT(*) FROM linea"));
+
         object parametros = 25;
         gateway.AS_Execute("pedido", "UPDATE pedido SET valor = ?", ref parametros, ref dueno);
         Assert.Equal(1, parametros);
@@ -133,6 +145,10 @@ public class GatewayTests : IDisposable
         Assert.Equal(1, gateway.EjecutarSQL(new object[] { "SELECT * FROM no_existe" }, out salida, out error));
         Assert.Equal(new object[] { false }, salida);
         Assert.Contains("no_existe", error);
+        Sql("CREATE TABLE visita(x)");
+        respuesta.Armada = true;
+        Assert.Throws<COMException>(() => gateway.EjecutarSQL(new object[] { "INSERT INTO visita VALUES (1)" }, out salida, out error));
+        Assert.Equal(new object[] { true, 1L }, Sql("SELECT COUNT(*) FROM visita"));
     }
 
     [Fact]
@@ -163,10 +179,9 @@ public class GatewayTests : IDisposable
     }
 
     [Fact]
-    public void Tras_perder_la_sesion_repite_solo_las_lecturas_y_EjecutarSQL()
+    public void Tras_perder_la_sesion_repite_solo_las_lecturas()
     {
         object dueno = null, parametros = DBNull.Value, salida;
-        string error;
         int enviadas;
         Sql("CREATE TABLE sesion(x)");
         Sql("INSERT INTO sesion VALUES (5)");
@@ -174,12 +189,34 @@ public class GatewayTests : IDisposable
         gateway.AS_GetRecords("sesion", -1, out enviadas, 0, "", ref parametros, ref dueno);
         Assert.Equal(1, enviadas);
         Reiniciar();
-        Assert.Equal(0, gateway.EjecutarSQL(new object[] { "SELECT 7" }, out salida, out error));
-        Assert.Equal(new object[] { true, 7L }, salida);
-        Reiniciar();
         Assert.Throws<COMException>(() => gateway.Generic(new object[] { "SELECT 7" }, out salida));
         Reiniciar();
         Assert.Throws<COMException>(() => gateway.AS_Execute("rmt", "SELECT 7", ref parametros, ref dueno));
+    }
+
+    /// <summary>
+    /// Cuando está armada, corta el canal después de que el servidor hizo el trabajo y antes de que
+    /// salga la respuesta.
+    /// </summary>
+    class PierdeRespuesta : IEndpointBehavior, IDispatchMessageInspector
+    {
+        public bool Armada;
+
+        public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext) { return null; }
+
+        public void BeforeSendReply(ref Message reply, object correlationState)
+        {
+            if (Armada) { Armada = false; OperationContext.Current.Channel.Abort(); }
+        }
+
+        public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+        {
+            endpointDispatcher.DispatchRuntime.MessageInspectors.Add(this);
+        }
+
+        public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters) { }
+        public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime) { }
+        public void Validate(ServiceEndpoint endpoint) { }
     }
 
     void Reiniciar()
