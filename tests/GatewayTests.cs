@@ -10,7 +10,6 @@ using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using KGnRlogaBD;
-using KGnRlogaBD.ServiceReference;
 using KGnRlogaServer;
 using Xunit;
 
@@ -27,9 +26,7 @@ public class GatewayTests : IDisposable
 
     public GatewayTests()
     {
-        host = new ServiceHost(typeof(ServicioKGnRloga));
-        host.AddServiceEndpoint(typeof(IKGnRlogaWCF), new NetTcpBinding(SecurityMode.None), Direccion).EndpointBehaviors.Add(respuesta);
-        host.Open();
+        host = Servidor.Abrir(Direccion, respuesta);
         gateway.Set_Appserver("127.0.0.1:" + puerto, "KGnRloga");
         object salida;
         string error;
