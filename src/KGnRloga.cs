@@ -460,7 +460,7 @@ namespace KGnRlogaBD
                 object[] tmpOUT;
                 // A null or non-array pArrPrograma makes the cast above throw inside the try, so
                 // it reaches COM as a COMException from the generic catch.
-                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out tmpOUT); ;
+                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out tmpOUT);
                 pDataOUT = tmpOUT;
             }
             catch (FaultException ex)
