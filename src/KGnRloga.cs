@@ -319,9 +319,8 @@ namespace KGnRlogaBD
                 // The input is stored before the cast and before the call, so even a failed login
                 // becomes the data InicializaServer replays later.
                 g_data_in = p_data_in;
-                object[] tmpIN = (object[])p_data_in;
                 object[] tmpOUT;
-                int result = com.ProgramLogin(tmpIN, out tmpOUT, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out tmpOUT, out p_txtError);
                 p_data_out = tmpOUT;
                 return result;
             }
@@ -456,11 +455,10 @@ namespace KGnRlogaBD
         {
             try
             {
-                object[] arrPrograma = (object[])pArrPrograma;
                 object[] tmpOUT;
-                // A null or non-array pArrPrograma makes the cast above throw inside the try, so
+                // A null or non-array pArrPrograma makes the cast below throw inside the try, so
                 // it reaches COM as a COMException from the generic catch.
-                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out tmpOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out tmpOUT);
                 pDataOUT = tmpOUT;
             }
             catch (FaultException ex)
@@ -488,9 +486,7 @@ namespace KGnRlogaBD
         {
             try
             {
-                object[] arrData = (object[])pDataIN;
-                int result = com.GenerarRMT(arrData);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -517,8 +513,7 @@ namespace KGnRlogaBD
         {
             try
             {
-                object[] arrData = (object[])pDataIN;
-                com.AsignaEmpresa(arrData);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -547,9 +542,8 @@ namespace KGnRlogaBD
         {            
             try
             {
-                object[] arrData = (object[])pDataIN;
                 object[] datosOUT;
-                int dataResult = com.EjecutarSQL(arrData, out datosOUT, out pStError);
+                int dataResult = com.EjecutarSQL((object[])pDataIN, out datosOUT, out pStError);
                 pDataOUT = datosOUT;
                 return dataResult;
             }
