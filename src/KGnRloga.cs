@@ -118,7 +118,7 @@ namespace KGnRlogaBD
             object[] Pars;
             // The array is sent as is; any scalar, including the "" set just above for DBNull, is
             // wrapped in a one-element array. For example, 5 becomes { 5 }.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 Pars = (object[])Params;
             }
